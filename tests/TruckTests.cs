@@ -52,8 +52,7 @@ public class TruckTests
     [Fact]
     public void ThrottleDrivesTheRearWheelsOnlyBelowTheSpeedCap()
     {
-        Assert.Equal(100, this.MotorTorques(0)[2]);
-        Assert.Equal(0, this.MotorTorques(0)[0]);
+        Assert.Equal(new float[] { 0, 0, 100, 100 }, this.MotorTorques(0));
         Assert.Equal(100, this.MotorTorques(4.9f)[3]);
         Assert.Equal(0, this.MotorTorques(5)[2]);
         Assert.Equal(100, this.MotorTorques(-1.4f)[2]);
