@@ -295,12 +295,12 @@ public class truck : MonoBehaviour
             if (jLocal.steerWheel)
             {
                 // The angle moves at most 1 degree per physics step toward steer * maximumTurn, so
-                // full lock at 10 takes 10 steps.
-                if (wheelCollider.steerAngle < this.steer * this.maximumTurn)
+                // full lock at 10 takes 10 steps, and within 1 degree it takes the target.
+                if (wheelCollider.steerAngle < this.steer * this.maximumTurn - 1)
                 {
                     wheelCollider.steerAngle = wheelCollider.steerAngle + 1;
                 }
-                else if (wheelCollider.steerAngle > this.steer * this.maximumTurn)
+                else if (wheelCollider.steerAngle > this.steer * this.maximumTurn + 1)
                 {
                     wheelCollider.steerAngle = wheelCollider.steerAngle - 1;
                 }

@@ -83,6 +83,11 @@ public class TruckTests
         Scene.Step(this.script, -0.5f, 0, 0, 0);
         Scene.Step(this.script, -0.5f, 0, 0, 0);
         Assert.Equal(9, this.wheels[1].collider.steerAngle);
+        for (int step = 0; step < 9; step++)
+        {
+            Scene.Step(this.script, 0.25f, 0, 0, 0);
+        }
+        Assert.Equal(2.5f, this.wheels[0].collider.steerAngle);
     }
 
     [Fact]
