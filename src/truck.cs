@@ -105,15 +105,15 @@ public class truck : MonoBehaviour
         int i = 0;
         
         // Front wheels take the lower indices and rear wheels follow, in array order.
-        foreach (Transform jLocal in this.frontWheels)
+        foreach (Transform wheelTransform in this.frontWheels)
         {
-			print (jLocal);
-            this.wheels[i] = this.SetupWheel(jLocal, true);
+			print (wheelTransform);
+            this.wheels[i] = this.SetupWheel(wheelTransform, true);
             i++;
         }
-        foreach (Transform jLocal in this.rearWheels)
+        foreach (Transform wheelTransform in this.rearWheels)
         {
-            this.wheels[i] = this.SetupWheel(jLocal, false);
+            this.wheels[i] = this.SetupWheel(wheelTransform, false);
             i++;
         }
     }
@@ -220,25 +220,25 @@ public class truck : MonoBehaviour
     {
         // Starts at -1 so the first wheel counts as 0.
         this.wheelCount = -1;
-        foreach (Wheel jLocal in this.wheels)
+        foreach (Wheel wheel in this.wheels)
         {
             this.wheelCount += 1;
-            WheelCollider wheelCollider = jLocal.collider;
+            WheelCollider wheelCollider = wheel.collider;
             WheelHit hit = new WheelHit();
-            float wheelRotationX = jLocal.wheelGraphic.rotation.x;
+            float wheelRotationX = wheel.wheelGraphic.rotation.x;
             if (wheelCollider.GetGroundHit(out hit))
             {
-                jLocal.wheelGraphic.position = new Vector3 (wheelCollider.transform.position.x, hit.point.y + this.wheelRadius, wheelCollider.transform.position.z);
-                jLocal.wheelVelo = this.rigidbody.GetPointVelocity(hit.point);
-                jLocal.groundSpeed = wheelCollider.transform.InverseTransformDirection(jLocal.wheelVelo);
+                wheel.wheelGraphic.position = new Vector3 (wheelCollider.transform.position.x, hit.point.y + this.wheelRadius, wheelCollider.transform.position.z);
+                wheel.wheelVelo = this.rigidbody.GetPointVelocity(hit.point);
+                wheel.groundSpeed = wheelCollider.transform.InverseTransformDirection(wheel.wheelVelo);
                 // With extremumValue 300, a ground speed of 5 gives 5 / 250 * 300 = 6.
-                wheelRotationX = jLocal.groundSpeed.z * 1 / 250 * wheelCollider.forwardFriction.extremumValue;
+                wheelRotationX = wheel.groundSpeed.z * 1 / 250 * wheelCollider.forwardFriction.extremumValue;
             }
             else
             {
                 // An airborne wheel hangs at full suspension travel below its collider.
-                jLocal.wheelGraphic.position = wheelCollider.transform.position + -wheelCollider.transform.up * this.suspensionRange;
-                if (jLocal.steerWheel)
+                wheel.wheelGraphic.position = wheelCollider.transform.position + -wheelCollider.transform.up * this.suspensionRange;
+                if (wheel.steerWheel)
                 {
                     wheelRotationX = (float)0.9f * wheelRotationX;
                 }
@@ -247,19 +247,19 @@ public class truck : MonoBehaviour
                     wheelRotationX = (float)0.9f * this.throttle * wheelRotationX;
                 }
             }
-            if (jLocal.steerWheel)
+            if (wheel.steerWheel)
             {
-                Vector3 eulerAngles = jLocal.wheelGraphic.parent.localEulerAngles;
+                Vector3 eulerAngles = wheel.wheelGraphic.parent.localEulerAngles;
                 eulerAngles.y = wheelCollider.steerAngle;
-                jLocal.wheelGraphic.parent.localEulerAngles = eulerAngles;
+                wheel.wheelGraphic.parent.localEulerAngles = eulerAngles;
                 // 57.29578 converts radians to degrees.
-                jLocal.wheelGraphic.Rotate(Vector3.right * (wheelRotationX / this.wheelRadius) * Time.deltaTime * 57.29578f);
+                wheel.wheelGraphic.Rotate(Vector3.right * (wheelRotationX / this.wheelRadius) * Time.deltaTime * 57.29578f);
             }
-            else if (jLocal.driveWheel)
+            else if (wheel.driveWheel)
             {
-                jLocal.wheelGraphic.Rotate(Vector3.right * (wheelRotationX / this.wheelRadius) * Time.deltaTime * 57.29578f);
+                wheel.wheelGraphic.Rotate(Vector3.right * (wheelRotationX / this.wheelRadius) * Time.deltaTime * 57.29578f);
             }
-            this.trace1 = jLocal.wheelGraphic.rotation.x;
+            this.trace1 = wheel.wheelGraphic.rotation.x;
         }
     }
 
@@ -270,29 +270,29 @@ public class truck : MonoBehaviour
         // asymptote 100. Both reach 0 at about 17.3 m/s.
         this.wfcS.extremumValue = Mathf.Clamp(300 - sidewaysSpeedSquared, (float)0, (float)300);
         this.wfcS.asymptoteValue = Mathf.Clamp(150 - sidewaysSpeedSquared / 2, (float)0, (float)150);
-        foreach (Wheel jLocal in this.wheels)
+        foreach (Wheel wheel in this.wheels)
         {
-            if (jLocal.steerWheel)
+            if (wheel.steerWheel)
             {
                // The struct is copied on assignment, so every wheel gets the same curve for both
                // directions.
-               jLocal.collider.sidewaysFriction = wfcS;
-               jLocal.collider.forwardFriction  = wfcS;
+               wheel.collider.sidewaysFriction = wfcS;
+               wheel.collider.forwardFriction  = wfcS;
             }
             else
             {
-                jLocal.collider.sidewaysFriction = wfcS;
-                jLocal.collider.forwardFriction  = wfcS;
+                wheel.collider.sidewaysFriction = wfcS;
+                wheel.collider.forwardFriction  = wfcS;
             }
         }
     }
 
     public virtual void ApplySteering()
     {
-        foreach (Wheel jLocal in this.wheels)
+        foreach (Wheel wheel in this.wheels)
         {
-            WheelCollider wheelCollider = jLocal.collider;
-            if (jLocal.steerWheel)
+            WheelCollider wheelCollider = wheel.collider;
+            if (wheel.steerWheel)
             {
                 // The angle moves at most 1 degree per physics step toward steer * maximumTurn, so
                 // full lock at 10 takes 10 steps, and within 1 degree it takes the target.
@@ -314,10 +314,10 @@ public class truck : MonoBehaviour
 
     public virtual void ApplyThrottle()
     {
-        foreach (Wheel jLocal in this.wheels)
+        foreach (Wheel wheel in this.wheels)
         {
-            WheelCollider wheelCollider = jLocal.collider;
-            if (jLocal.driveWheel)
+            WheelCollider wheelCollider = wheel.collider;
+            if (wheel.driveWheel)
             {
                 // Torque is applied only while forward speed is between -1.5 and 5. Outside that
                 // range it is cut to 0, which caps speed.
@@ -336,12 +336,12 @@ public class truck : MonoBehaviour
 
     public virtual void ApplyBrake()
     {
-        foreach (Wheel jLocal in this.wheels)
+        foreach (Wheel wheel in this.wheels)
         {
-            WheelCollider wheelCollider = jLocal.collider;
+            WheelCollider wheelCollider = wheel.collider;
             // The handbrake acts only on drive wheels at 500 per unit and replaces the normal
             // brake there. Every other wheel gets brake * 50.
-            if (jLocal.driveWheel && this.pbrake != 0)
+            if (wheel.driveWheel && this.pbrake != 0)
             {
                 wheelCollider.brakeTorque = this.pbrake * 500;
             }
