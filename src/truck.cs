@@ -22,15 +22,15 @@ public class truck : MonoBehaviour
 
     private Wheel[] wheels;
 
-    private float wheelRadius = (float)0.72f;
+    private float wheelRadius = 0.72f;
 
-    public float suspensionRange = (float)0.1f;
+    public float suspensionRange = 0.1f;
 
-    public float suspensionDamper = (float)50;
+    public float suspensionDamper = 50;
 
-    public float suspensionSpringFront = (float)18000;
+    public float suspensionSpringFront = 18000;
 
-    public float suspensionSpringRear = (float)9000;
+    public float suspensionSpringRear = 9000;
 
     private WheelFrictionCurve wfc;
 
@@ -121,19 +121,19 @@ public class truck : MonoBehaviour
     public virtual void SetupWheelFrictionCurve()
     {
         this.wfc = new WheelFrictionCurve();
-        this.wfc.extremumSlip = (float)1;
-        this.wfc.extremumValue = (float)50;
-        this.wfc.asymptoteSlip = (float)2;
-        this.wfc.asymptoteValue = (float)25;
-        this.wfc.stiffness = (float)5;
+        this.wfc.extremumSlip = 1;
+        this.wfc.extremumValue = 50;
+        this.wfc.asymptoteSlip = 2;
+        this.wfc.asymptoteValue = 25;
+        this.wfc.stiffness = 5;
         // wfcS is the template that UpdateFriction rescales every physics step, while wfc only
         // seeds the sideways friction at setup.
         this.wfcS = new WheelFrictionCurve();
-        this.wfcS.extremumSlip = (float)1;
-        this.wfcS.extremumValue = (float)300;
-        this.wfcS.asymptoteSlip = (float)2;
-        this.wfcS.asymptoteValue = (float)150;
-        this.wfcS.stiffness = (float)5;
+        this.wfcS.extremumSlip = 1;
+        this.wfcS.extremumValue = 300;
+        this.wfcS.asymptoteSlip = 2;
+        this.wfcS.asymptoteValue = 150;
+        this.wfcS.stiffness = 5;
     }
 
     public virtual Wheel SetupWheel(Transform wheelTransform, bool isFrontWheel)
@@ -240,11 +240,11 @@ public class truck : MonoBehaviour
                 wheel.wheelGraphic.position = wheelCollider.transform.position + -wheelCollider.transform.up * this.suspensionRange;
                 if (wheel.steerWheel)
                 {
-                    wheelRotationX = (float)0.9f * wheelRotationX;
+                    wheelRotationX = 0.9f * wheelRotationX;
                 }
                 else
                 {
-                    wheelRotationX = (float)0.9f * this.throttle * wheelRotationX;
+                    wheelRotationX = 0.9f * this.throttle * wheelRotationX;
                 }
             }
             if (wheel.steerWheel)
@@ -268,8 +268,8 @@ public class truck : MonoBehaviour
         float sidewaysSpeedSquared = relativeVelocity.x * relativeVelocity.x;
         // Grip fades as sideways speed squared grows. At 10 m/s this gives extremum 200 and
         // asymptote 100. Both reach 0 at about 17.3 m/s.
-        this.wfcS.extremumValue = Mathf.Clamp(300 - sidewaysSpeedSquared, (float)0, (float)300);
-        this.wfcS.asymptoteValue = Mathf.Clamp(150 - sidewaysSpeedSquared / 2, (float)0, (float)150);
+        this.wfcS.extremumValue = Mathf.Clamp(300 - sidewaysSpeedSquared, 0, 300);
+        this.wfcS.asymptoteValue = Mathf.Clamp(150 - sidewaysSpeedSquared / 2, 0, 150);
         foreach (Wheel wheel in this.wheels)
         {
             if (wheel.steerWheel)
@@ -327,7 +327,7 @@ public class truck : MonoBehaviour
                 }
                 else
                 {
-                    wheelCollider.motorTorque = (float)0;
+                    wheelCollider.motorTorque = 0;
                 }
             }
             this.trace2 = wheelCollider.motorTorque;
